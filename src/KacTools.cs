@@ -500,12 +500,13 @@ namespace KNmIccheBD
 
         /// <summary>
         /// The address values are stored so InicializaServer can rebuild the channel after a
-        /// failure. Call this before any other member.
+        /// failure. The previous channel, if any, is aborted. Call this before any other member.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null) ((IClientChannel)com).Abort();
 
             ServiceWrapper<IKNmIccheWCF> wrapper = new ServiceWrapper<IKNmIccheWCF>(valueA, valueB);
 
