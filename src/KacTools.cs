@@ -40,7 +40,7 @@ namespace KNmIccheBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 // One retry only. An exception thrown inside this catch block is not handled by
                 // the sibling catches and reaches COM as it is.
@@ -48,7 +48,7 @@ namespace KNmIccheBD
                 var Resp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return Resp == null ? DBNull.Value : Resp;
             }
-            catch (TimeoutException exc)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 var Resp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -95,14 +95,14 @@ namespace KNmIccheBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 var Resp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Pars, ref OwnerData);
                 Params = "";
                 return Resp;
             }
-            catch (TimeoutException exc)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 var Resp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Pars, ref OwnerData);
@@ -132,7 +132,7 @@ namespace KNmIccheBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, Datas);
@@ -159,7 +159,7 @@ namespace KNmIccheBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -183,7 +183,7 @@ namespace KNmIccheBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -207,7 +207,7 @@ namespace KNmIccheBD
             {
                 throw new COMException(exc.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
