@@ -396,8 +396,7 @@ namespace KNmIccheBD
             try
             {
                 object[] Arreglo = (object[])pDataIN;
-                int retorno = com.GenerarRMT(Arreglo);
-                return retorno;
+                return com.GenerarRMT(Arreglo);
             }
             catch (FaultException exc)
             {
@@ -448,7 +447,7 @@ namespace KNmIccheBD
                 object[] arrIn = (object[])pDataIN;
                 object[] arrOut;
                 int Ret = com.EjecutarSQL(arrIn, out arrOut, out pStError);
-                pDataOUT = (object)arrOut;
+                pDataOUT = arrOut;
                 return Ret;
             }
             catch (FaultException exc)
@@ -461,7 +460,7 @@ namespace KNmIccheBD
                 object[] arrIn = (object[])pDataIN;
                 object[] arrOut;
                 int Ret = com.EjecutarSQL(arrIn, out arrOut, out pStError);
-                pDataOUT = (object)arrOut;
+                pDataOUT = arrOut;
                 return Ret;
             }
             catch (TimeoutException)
@@ -470,7 +469,7 @@ namespace KNmIccheBD
                 object[] arrIn = (object[])pDataIN;
                 object[] arrOut;
                 int Ret = com.EjecutarSQL(arrIn, out arrOut, out pStError);
-                pDataOUT = (object)arrOut;
+                pDataOUT = arrOut;
                 return Ret;
             }
             catch (Exception exc)
@@ -508,9 +507,7 @@ namespace KNmIccheBD
             g_valueB = valueB;
             if (com != null) ((IClientChannel)com).Abort();
 
-            ServiceWrapper<IKNmIccheWCF> wrapper = new ServiceWrapper<IKNmIccheWCF>(valueA, valueB);
-
-            com = wrapper.Channel;
+            com = new ServiceWrapper<IKNmIccheWCF>(valueA, valueB).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
