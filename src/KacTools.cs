@@ -369,9 +369,9 @@ namespace KNmIccheBD
         {
             try
             {
-                object[] arrPanel = (object[])pArrPrograma;
+                object[] arrPrograma = (object[])pArrPrograma;
                 object[] arrOut;
-                com.BuscarPathProgramaArreglo(arrPanel, pStParams, pStTipUsua, pStCodUsua, out arrOut);
+                com.BuscarPathProgramaArreglo(arrPrograma, pStParams, pStTipUsua, pStCodUsua, out arrOut);
                 pDataOUT = arrOut;
             }
             catch (FaultException exc)
